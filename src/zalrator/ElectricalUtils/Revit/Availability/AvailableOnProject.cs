@@ -1,0 +1,30 @@
+/*
+ * Enables a command only when an active UI document exists, it holds a document, and that document
+ * is a project rather than a family. The selection is not considered, so an empty selection still
+ * passes.
+ */
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace zalrator.ElectricalUtils.Revit.Availability
+{
+    public class AvailableOnProject : IExternalCommandAvailability
+    {
+        public bool IsCommandAvailable(UIApplication applicationData, CategorySet selectedCategories)
+        {
+            if (applicationData.ActiveUIDocument == null)
+            {
+                return false;
+            }
+            if (applicationData.ActiveUIDocument.Document == null)
+            {
+                return false;
+            }
+            if (applicationData.ActiveUIDocument.Document.IsFamilyDocument)
+            {
+                return false;
+            }
+            return true;
+        }
+    }
+}
