@@ -66,7 +66,7 @@ namespace ElectricalSystemCommands
             }
             // OrderBy is deferred, so every enumeration by the caller repeats the sort. The key
             // groups instances by category name, then by instance name.
-            return result.UniqueBy(i => i.Id).OrderBy(this.GetSortKey);
+            return result.DistinctBy(i => i.Id).OrderBy(this.GetSortKey);
         }
 
         /// <summary>

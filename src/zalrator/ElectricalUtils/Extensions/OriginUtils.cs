@@ -18,7 +18,7 @@ namespace zalrator.ElectricalUtils.Extensions
             // 2.236.
             return GetCenter(familyInstance).GetLength();
         }
-        public static double GetLength(ElectricalSystem electricalSystem)
+        public static double GetLength(this ElectricalSystem electricalSystem)
         {
             return GetCenter(electricalSystem).GetLength();
         }
@@ -34,7 +34,7 @@ namespace zalrator.ElectricalUtils.Extensions
             return XYZ.Zero;
         }
 
-        public static XYZ GetCenter(ElectricalSystem electricalSystem)
+        public static XYZ GetCenter(this ElectricalSystem electricalSystem)
         {
             try
             {
