@@ -31,7 +31,8 @@ namespace Autodesk.Windows
     public class RibbonItem : INotifyPropertyChanged
     {
         private bool isEnabled = true, isVisible = true;
-        private object largeImage, image, imageBinding;
+        internal object largeImage, image;
+        private object imageBinding;
         public event PropertyChangedEventHandler PropertyChanged;
         public string Id { get; set; }
         public string Text { get; set; }

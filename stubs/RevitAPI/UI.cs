@@ -241,7 +241,7 @@ namespace Autodesk.Revit.UI
 
     public abstract class ButtonData : RibbonItemData
     {
-        private object largeImage, image;
+        internal object largeImage, image;
         protected ButtonData(string name, string text) : base(name) { Text = text; }
         public System.Windows.Media.ImageSource LargeImage { get => (System.Windows.Media.ImageSource)largeImage; set => largeImage = value; }
         public System.Windows.Media.ImageSource Image { get => (System.Windows.Media.ImageSource)image; set => image = value; }
@@ -323,10 +323,10 @@ namespace Autodesk.Revit.UI
             item.ToolTip = data.ToolTip;
             item.LongDescription = data.LongDescription;
             item.help = data.GetContextualHelp();
-            if (item is RibbonButton ribbonButton && data is ButtonData buttonData)
+            if (data is ButtonData buttonData)
             {
-                ribbonButton.LargeImage = buttonData.LargeImage;
-                ribbonButton.Image = buttonData.Image;
+                item.ribbonItem.largeImage = buttonData.largeImage;
+                item.ribbonItem.image = buttonData.image;
             }
             return item;
         }
