@@ -245,7 +245,7 @@ namespace Autodesk.Revit.DB
         }
         public Document Document { get; }
         public ElementId Id { get; internal set; }
-        public virtual string Name { get; set; } = string.Empty;
+        public virtual string Name { get; set; } = string.Empty; // setters are the stand-in's own
         public Category Category { get; set; }
         public Location Location { get; set; }
         public ElementId OwnerViewId { get; internal set; } = ElementId.InvalidElementId;

@@ -24,15 +24,7 @@ namespace Autodesk.Revit.DB
 
     public class FailureMessageAccessor
     {
-        internal FailureMessageAccessor(FailureSeverity severity, string text)
-        {
-            Severity = severity;
-            Text = text;
-        }
-        internal FailureSeverity Severity { get; }
-        internal string Text { get; }
-        public FailureSeverity GetSeverity() => Severity;
-        public string GetDescriptionText() => Text;
+        internal FailureSeverity Severity { get; set; }
     }
 
     public class FailuresAccessor
@@ -61,10 +53,6 @@ namespace Autodesk.Revit.DB
         private FailureHandlingOptions options = new FailureHandlingOptions();
         private string name;
         private TransactionStatus status = TransactionStatus.Uninitialized;
-        /// <summary>
-        /// Stand-in's own: the failures Revit would post during this transaction.
-        /// </summary>
-        internal readonly List<FailureMessageAccessor> Failures = new List<FailureMessageAccessor>();
 
         public Transaction(Document document) { this.document = document; }
         public Transaction(Document document, string name) : this(document) { this.name = name; }
@@ -96,14 +84,9 @@ namespace Autodesk.Revit.DB
         public TransactionStatus Commit(FailureHandlingOptions options)
         {
             if (status != TransactionStatus.Started) throw new InvalidOperationException("The transaction has not been started.");
+            // The stand-in posts no failures, so the preprocessor always sees an empty list.
             var preprocessor = options?.GetFailuresPreprocessor();
-            if (preprocessor != null && Failures.Any())
-            {
-                if (preprocessor.PreprocessFailures(new FailuresAccessor(Failures)) == FailureProcessingResult.ProceedWithRollBack)
-                    return RollBack();
-            }
-            // Failures of error severity that nobody resolved make Revit roll the transaction back.
-            if (Failures.Any(f => f.Severity >= FailureSeverity.Error))
+            if (preprocessor?.PreprocessFailures(new FailuresAccessor(new List<FailureMessageAccessor>())) == FailureProcessingResult.ProceedWithRollBack)
                 return RollBack();
             document.OpenTransaction = null;
             status = TransactionStatus.Committed;
