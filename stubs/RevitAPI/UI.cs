@@ -181,7 +181,8 @@ namespace Autodesk.Revit.UI
         public UIApplication(ApplicationServices.Application application) { Application = application; }
         public ApplicationServices.Application Application { get; }
         public UIDocument ActiveUIDocument { get; set; } // setter is the stand-in's own
-        public event EventHandler<IdlingEventArgs> Idling;
+        private EventHandler<IdlingEventArgs> idling;
+        public event EventHandler<IdlingEventArgs> Idling { add => idling += value; remove => idling -= value; }
     }
 
     public class RibbonItemEventArgs : EventArgs

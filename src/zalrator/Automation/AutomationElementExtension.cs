@@ -27,13 +27,12 @@ namespace zalrator.Automation
 
         /// <summary>
         /// The descendants that support TPattern, read from the pattern type's static Pattern field.
-        /// Elements that disappear while being checked are skipped.
         /// </summary>
         public static List<AutomationElement> GetAllChilds<TPattern>(this AutomationElement element) where TPattern : BasePattern
         {
             var pattern = GetPattern(typeof(TPattern));
             return element.GetAllChilds()
-                .Where(child => SupportsPattern(child, pattern))
+                .Where(child => child.GetSupportedPatterns().Contains(pattern))
                 .ToList();
         }
 
@@ -93,13 +92,11 @@ namespace zalrator.Automation
 
         /// <summary>
         /// Uses the first pattern the element supports, in this order: InvokePattern,
-        /// TogglePattern, SelectionItemPattern, ExpandCollapsePattern. False when the element is
-        /// null or supports none of them.
+        /// TogglePattern, SelectionItemPattern, ExpandCollapsePattern. False when it supports none of
+        /// them.
         /// </summary>
         public static bool Invoke(this AutomationElement element)
         {
-            if (element == null) return false;
-
             object pattern;
             if (element.TryGetCurrentPattern(InvokePattern.Pattern, out pattern))
             {
@@ -126,13 +123,11 @@ namespace zalrator.Automation
 
         /// <summary>
         /// Selects the list item named itemName in a combo box. The combo box is expanded first
-        /// when it is collapsed, and collapsed again afterwards. False when the element is null or
-        /// no selectable item has that name.
+        /// when it is collapsed, and collapsed again afterwards. False when no selectable item has
+        /// that name.
         /// </summary>
         public static bool Invoke(this AutomationElement element, string itemName)
         {
-            if (element == null || itemName == null) return false;
-
             object pattern;
             ExpandCollapsePattern expandCollapse = null;
             if (element.TryGetCurrentPattern(ExpandCollapsePattern.Pattern, out pattern))
@@ -169,8 +164,6 @@ namespace zalrator.Automation
         /// </summary>
         public static string GetValue(this AutomationElement element)
         {
-            if (element == null) return null;
-
             object pattern;
             if (element.TryGetCurrentPattern(ValuePattern.Pattern, out pattern))
                 return ((ValuePattern)pattern).Current.Value;
@@ -186,23 +179,7 @@ namespace zalrator.Automation
 
         private static AutomationPattern GetPattern(Type patternType)
         {
-            var field = patternType.GetField("Pattern", BindingFlags.Public | BindingFlags.Static);
-            var pattern = field?.GetValue(null) as AutomationPattern;
-            if (pattern == null)
-                throw new ArgumentException("No static Pattern field on " + patternType.Name, nameof(patternType));
-            return pattern;
-        }
-
-        private static bool SupportsPattern(AutomationElement element, AutomationPattern pattern)
-        {
-            try
-            {
-                return element.GetSupportedPatterns().Contains(pattern);
-            }
-            catch (ElementNotAvailableException)
-            {
-                return false;
-            }
+            return (AutomationPattern)patternType.GetField("Pattern", BindingFlags.Public | BindingFlags.Static).GetValue(null);
         }
     }
 }
