@@ -14,7 +14,7 @@ namespace ElectricalSystemCommands
         }
         public static bool PerformClick(RibbonItem item)
         {
-            return RibbonCommands.Click_Custom(item);
+            return RibbonCommands.TryInvoke(item);
         }
     }
 }

@@ -35,14 +35,8 @@ namespace Autodesk.Revit.ApplicationServices
     {
         private readonly Application application;
         internal ControlledApplication(Application application) { this.application = application; }
-        public LanguageType Language => application.Language;
         public void WriteJournalComment(string comment, bool timeStamp) =>
             application.Journal.Add(timeStamp ? DateTime.Now.ToString("s") + " " + comment : comment);
-        public event EventHandler<DocumentChangedEventArgs> DocumentChanged
-        {
-            add => application.DocumentChanged += value;
-            remove => application.DocumentChanged -= value;
-        }
     }
 }
 

@@ -96,7 +96,6 @@ namespace Autodesk.Revit.DB
         public static XYZ operator -(XYZ a, XYZ b) => new XYZ(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static XYZ operator *(double d, XYZ a) => new XYZ(a.X * d, a.Y * d, a.Z * d);
         public static XYZ operator /(XYZ a, double d) => new XYZ(a.X / d, a.Y / d, a.Z / d);
-        public override string ToString() => $"({X}, {Y}, {Z})";
     }
 
     public class BoundingBoxXYZ
@@ -140,14 +139,6 @@ namespace Autodesk.Revit.DB
         public abstract XYZ GetEndPoint(int index);
     }
 
-    public class Line : Curve
-    {
-        private readonly XYZ[] ends;
-        private Line(XYZ start, XYZ end) { ends = new[] { start, end }; }
-        public static Line CreateBound(XYZ start, XYZ end) => new Line(start, end);
-        public override XYZ GetEndPoint(int index) => ends[index];
-    }
-
     public class Category
     {
         internal Category(BuiltInCategory builtInCategory)
@@ -189,8 +180,6 @@ namespace Autodesk.Revit.DB
     public class ElementSet : IEnumerable
     {
         private readonly List<Element> elements = new List<Element>();
-        public bool IsEmpty => elements.Count == 0;
-        public int Size => elements.Count;
         public bool Insert(Element element)
         {
             if (Contains(element)) return false;
@@ -225,9 +214,7 @@ namespace Autodesk.Revit.DB
             this.value = value;
         }
         public Definition Definition { get; }
-        public bool HasValue => value != null;
         public int AsInteger() => Convert.ToInt32(value);
-        public string AsString() => value as string;
         public string AsValueString() => value == null ? null : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
     }
 
@@ -484,22 +471,15 @@ namespace Autodesk.Revit.DB.Events
     public class DocumentChangedEventArgs : EventArgs
     {
         private readonly Document document;
-        private readonly ICollection<ElementId> added, modified, deleted;
-        internal DocumentChangedEventArgs(Document document, string transactionName)
+        private readonly ICollection<ElementId> added;
+        internal DocumentChangedEventArgs(Document document)
         {
             this.document = document;
             added = document.Added.ToList();
-            modified = document.Modified.ToList();
-            deleted = document.Deleted.ToList();
-            TransactionName = transactionName;
         }
-        internal string TransactionName { get; }
         public Document GetDocument() => document;
-        public ICollection<string> GetTransactionNames() => new List<string> { TransactionName };
         public ICollection<ElementId> GetAddedElementIds() => added.ToList();
         public ICollection<ElementId> GetAddedElementIds(ElementFilter filter) => added.Where(id => filter.PassesFilter(document, id)).ToList();
-        public ICollection<ElementId> GetModifiedElementIds() => modified.ToList();
-        public ICollection<ElementId> GetDeletedElementIds() => deleted.ToList();
     }
 }
 

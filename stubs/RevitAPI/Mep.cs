@@ -18,8 +18,6 @@ namespace Autodesk.Revit.DB
         private readonly List<Connector> connectors = new List<Connector>();
         public ConnectorSet() { }
         internal ConnectorSet(IEnumerable<Connector> connectors) { this.connectors.AddRange(connectors); }
-        public bool IsEmpty => connectors.Count == 0;
-        public int Size => connectors.Count;
         public bool Contains(Connector connector) => connectors.Contains(connector);
         public bool Insert(Connector connector)
         {
@@ -84,7 +82,6 @@ namespace Autodesk.Revit.DB
         public Domain Domain { get; }
         public ElectricalSystemType ElectricalSystemType { get; }
         public ConnectorSet AllRefs => new ConnectorSet(refs.OfType<Connector>());
-        public bool IsConnected => !refs.IsEmpty;
         public MEPConnectorInfo GetMEPConnectorInfo() => info;
 
         public void ConnectTo(Connector connector)
@@ -193,8 +190,6 @@ namespace Autodesk.Revit.DB.Electrical
     {
         private readonly List<ElectricalSystem> systems;
         internal ElectricalSystemSet(IEnumerable<ElectricalSystem> systems) { this.systems = systems.ToList(); }
-        public int Size => systems.Count;
-        public bool IsEmpty => systems.Count == 0;
         public IEnumerator GetEnumerator() => systems.GetEnumerator();
     }
 
@@ -207,7 +202,6 @@ namespace Autodesk.Revit.DB.Electrical
     {
         private readonly List<DistributionSysType> types;
         internal DistributionSysTypeSet(IEnumerable<DistributionSysType> types) { this.types = types.ToList(); }
-        public int Size => types.Count;
         public IEnumerator GetEnumerator() => types.GetEnumerator();
     }
 

@@ -55,10 +55,7 @@ namespace Autodesk.Revit.DB
         private TransactionStatus status = TransactionStatus.Uninitialized;
 
         public Transaction(Document document) { this.document = document; }
-        public Transaction(Document document, string name) : this(document) { this.name = name; }
 
-        public string GetName() => name;
-        public TransactionStatus GetStatus() => status;
         public FailureHandlingOptions GetFailureHandlingOptions() => options;
         public void SetFailureHandlingOptions(FailureHandlingOptions options) { this.options = options; }
 
@@ -91,7 +88,7 @@ namespace Autodesk.Revit.DB
             document.OpenTransaction = null;
             status = TransactionStatus.Committed;
             if (document.Added.Any() || document.Modified.Any() || document.Deleted.Any())
-                document.Application.OnDocumentChanged(new DocumentChangedEventArgs(document, name));
+                document.Application.OnDocumentChanged(new DocumentChangedEventArgs(document));
             return status;
         }
 
@@ -130,7 +127,6 @@ namespace Autodesk.Revit.DB
         /// Merges the group's transactions into one; with no undo here, that only closes the group.
         /// </summary>
         public TransactionStatus Assimilate() => Close(TransactionStatus.Committed);
-        public TransactionStatus Commit() => Close(TransactionStatus.Committed);
         public TransactionStatus RollBack() => Close(TransactionStatus.RolledBack);
 
         private TransactionStatus Close(TransactionStatus closed)

@@ -72,7 +72,6 @@ namespace Autodesk.Revit.UI.Selection
             }
             throw Cancelled();
         }
-        public Reference PickObject(ObjectType objectType, string statusPrompt) => PickObject(objectType, null, statusPrompt);
         public XYZ PickPoint(string statusPrompt) => PointPicks.Count > 0 ? PointPicks.Dequeue() : throw Cancelled();
         public IList<Element> PickElementsByRectangle() =>
             RectanglePicks.Count > 0 ? RectanglePicks.Dequeue().Select(document.GetElement).Where(e => e != null).ToList() : throw Cancelled();
@@ -141,17 +140,15 @@ namespace Autodesk.Revit.UI
         private readonly string name;
         public AddInId(Guid guid) : this(guid, string.Empty) { }
         public AddInId(Guid guid, string name) { this.guid = guid; this.name = name; } // stand-in's own
-        public Guid GetGUID() => guid;
         public string GetAddInName() => name;
     }
 
     public class RevitCommandId
     {
-        private RevitCommandId(string name, int id) { Name = name; Id = id; }
+        private RevitCommandId(string name) { Name = name; }
         public string Name { get; }
-        public int Id { get; }
         public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand) =>
-            new RevitCommandId("ID_" + postableCommand.ToString().ToUpperInvariant(), 30000 + (int)postableCommand);
+            new RevitCommandId("ID_" + postableCommand.ToString().ToUpperInvariant());
         public static RevitCommandId LookupCommandId(string name) =>
             Enum.GetValues(typeof(PostableCommand)).Cast<PostableCommand>().Select(LookupPostableCommandId).FirstOrDefault(c => c.Name == name);
     }
@@ -223,8 +220,7 @@ namespace Autodesk.Revit.UI
 
     public class ContextualHelp
     {
-        public ContextualHelp(ContextualHelpType helpType, string helpPath) { HelpType = helpType; HelpPath = helpPath; }
-        public ContextualHelpType HelpType { get; }
+        public ContextualHelp(ContextualHelpType helpType, string helpPath) { HelpPath = helpPath; }
         public string HelpPath { get; }
     }
 
@@ -273,7 +269,6 @@ namespace Autodesk.Revit.UI
         public string Name => ribbonPanel.Source.Name;
         public string Title { get => ribbonPanel.Source.Title; set => ribbonPanel.Source.Title = value; }
         public bool Enabled { get => ribbonPanel.IsEnabled; set => ribbonPanel.IsEnabled = value; }
-        public bool Visible { get => ribbonPanel.IsVisible; set => ribbonPanel.IsVisible = value; }
         public IList<RibbonItem> GetItems() => items.ToList();
 
         public RibbonItem AddItem(RibbonItemData itemData)
@@ -299,8 +294,6 @@ namespace Autodesk.Revit.UI
         public string ItemText { get => ribbonItem.Text; set => ribbonItem.Text = value; }
         public string ToolTip { get => ribbonItem.ToolTip as string; set => ribbonItem.ToolTip = value; }
         public string LongDescription { get => ribbonItem.Description; set => ribbonItem.Description = value; }
-        public bool Enabled { get => ribbonItem.IsEnabled; set => ribbonItem.IsEnabled = value; }
-        public bool Visible { get => ribbonItem.IsVisible; set => ribbonItem.IsVisible = value; }
         public void SetContextualHelp(ContextualHelp contextualHelp) { help = contextualHelp; }
         public ContextualHelp GetContextualHelp() => help;
 
