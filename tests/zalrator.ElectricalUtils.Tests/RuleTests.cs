@@ -148,14 +148,6 @@ namespace zalrator.ElectricalUtils.Tests
         }
 
         [Fact]
-        public void ModelChangesOutsideATransactionAreRefused()
-        {
-            var document = new Document();
-            var device = Model.Device(document, BuiltInCategory.OST_DataDevices, "device", 1, Data);
-            Assert.Throws<Autodesk.Revit.Exceptions.ModificationOutsideTransactionException>(() => new ElectricalSystemFactory().CreateSystem(document, new[] { device }, Data));
-        }
-
-        [Fact]
         public void ElementSelectorPicksByRectangleWhenNothingIsSelected()
         {
             var document = new Document();

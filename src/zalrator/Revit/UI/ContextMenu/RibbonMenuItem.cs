@@ -6,6 +6,8 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
 
 namespace zalrator.Revit.UI.ContextMenu
 {
@@ -50,11 +52,50 @@ namespace zalrator.Revit.UI.ContextMenu
     public static class ContextMenuExtension
     {
         private static readonly ConditionalWeakTable<Autodesk.Windows.RibbonPanel, List<RibbonMenuItem>> menus = new ConditionalWeakTable<Autodesk.Windows.RibbonPanel, List<RibbonMenuItem>>();
+        private static bool handlerRegistered;
 
         public static Autodesk.Windows.RibbonPanel CreateContextMenu(this Autodesk.Windows.RibbonPanel ribbonPanel, params RibbonMenuItem[] menuItems)
         {
             menus.GetOrCreateValue(ribbonPanel).AddRange(menuItems);
+            if (!handlerRegistered)
+            {
+                handlerRegistered = true;
+                try
+                {
+                    RegisterContextMenuHandler();
+                }
+                catch { }
+            }
             return ribbonPanel;
+        }
+
+        /// <summary>
+        /// Kept apart because it touches WPF: where WPF cannot load, only this call fails and the
+        /// items stay stored.
+        /// </summary>
+        private static void RegisterContextMenuHandler()
+        {
+            EventManager.RegisterClassHandler(typeof(FrameworkElement), FrameworkElement.ContextMenuOpeningEvent, new ContextMenuEventHandler(OnContextMenuOpening));
+        }
+
+        /// <summary>
+        /// Runs for the right-clicked element and then for each parent the event bubbles to; the
+        /// first whose DataContext is a panel with stored items opens them as a menu.
+        /// </summary>
+        private static void OnContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            if (!((sender as FrameworkElement)?.DataContext is Autodesk.Windows.RibbonPanel ribbonPanel) || !menus.TryGetValue(ribbonPanel, out var items) || items.Count == 0)
+                return;
+            var contextMenu = new System.Windows.Controls.ContextMenu { PlacementTarget = (UIElement)sender };
+            foreach (var item in items)
+            {
+                var toggle = item as RibbonToggleMenuItem;
+                var menuItem = new MenuItem { Header = item.Text, ToolTip = item.ToolTip, IsCheckable = toggle != null, IsChecked = toggle?.IsChecked == true };
+                menuItem.Click += (s, a) => item.Click();
+                contextMenu.Items.Add(menuItem);
+            }
+            contextMenu.IsOpen = true;
+            e.Handled = true;
         }
 
         public static IList<RibbonMenuItem> GetContextMenu(this Autodesk.Windows.RibbonPanel ribbonPanel)
