@@ -77,7 +77,7 @@ namespace ElectricalSystemCommands
             }
             else
             {
-                panel = GetPanelInstances(document).FirstOrDefault();
+                panel = GetPanelCandidates(document, systemType).FirstOrDefault();
             }
 
             try

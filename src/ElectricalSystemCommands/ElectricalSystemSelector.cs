@@ -40,9 +40,9 @@ namespace ElectricalSystemCommands
         /// <summary>
         /// These two wrappers differ from the ones above only in passing true for onlySelected.
         /// </summary>
-        public static IList<ElementId> GetElectricalSystemsIncludingHidden(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.PowerCircuit, true);
+        public static IList<ElementId> GetElectricalSystemsIncludingHidden(UIApplication uiapp) => FindSystems(uiapp, ElectricalSystemType.PowerCircuit, true);
 
-        public static IList<ElementId> SelectElectricalSystemsIncludingHidden(UIApplication uiapp) => FindSystems(uiapp, ElectricalSystemType.PowerCircuit, true);
+        public static IList<ElementId> SelectElectricalSystemsIncludingHidden(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.PowerCircuit, true);
 
         public static IList<ElementId> SelectSystems(UIApplication uiapp, ElectricalSystemType electricalSystemType, bool onlySelected = false)
         {

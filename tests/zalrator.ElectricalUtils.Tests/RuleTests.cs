@@ -103,6 +103,7 @@ namespace zalrator.ElectricalUtils.Tests
             var document = new Document();
             var outlet = Model.Device(document, BuiltInCategory.OST_ElectricalFixtures, "outlet", 1, Power);
             var phone = Model.Device(document, BuiltInCategory.OST_TelephoneDevices, "phone", 2, ElectricalSystemType.Telephone);
+            var jack = Model.Device(document, BuiltInCategory.OST_DataDevices, "jack", 3, Data);
             var factory = new ElectricalSystemFactory();
 
             var unassigned = Model.Change(document, () => factory.AssignPanel(factory.CreateSystem(document, new[] { phone }, ElectricalSystemType.Telephone)));
@@ -120,6 +121,8 @@ namespace zalrator.ElectricalUtils.Tests
             Assert.Same(panelBoard, powerCircuit.BaseEquipment);
             Model.Change(document, () => factory.AssignPanel(unassigned));
             Assert.Same(switchBoard, unassigned.BaseEquipment);
+            var dataCircuit = Model.Change(document, () => factory.AssignPanel(factory.CreateSystem(document, new[] { jack }, Data)));
+            Assert.Same(other, dataCircuit.BaseEquipment);
             Assert.Equal(new[] { outlet }, powerCircuit.Elements.OfType<Element>());
         }
 
@@ -210,6 +213,8 @@ namespace zalrator.ElectricalUtils.Tests
             var selection = uiapp.ActiveUIDocument.Selection;
 
             Assert.Equal(new[] { near.Id, far.Id }, ElectricalSystemSelector.FindSystems(uiapp, Data));
+            Assert.Equal(new[] { far.Id, near.Id, circuited.Id }, selection.GetElementIds());
+            Assert.Empty(ElectricalSystemSelector.GetElectricalSystemsIncludingHidden(uiapp));
             Assert.Equal(new[] { far.Id, near.Id, circuited.Id }, selection.GetElementIds());
             Assert.Equal(new[] { near.Id, far.Id }, ElectricalSystemSelector.GetSystemsOfType5(uiapp));
             Assert.Equal(new[] { near.Id, far.Id }, selection.GetElementIds());

@@ -77,7 +77,7 @@ namespace zalrator.ElectricalUtils.Controllers
                     }
                     await RevitTaskUtils.SetElementIds(elementIds);
                 }
-                catch (Exception) { }
+                catch (Exception) { await RevitTaskUtils.SetElementIds(elementIds); throw; }
 
                 async Task ReadSelectionParametersAsync()
                 {
@@ -218,7 +218,7 @@ namespace zalrator.ElectricalUtils.Controllers
                 // The returned ids are discarded, so unlike Power this command does not restore
                 // the earlier selection.
                 await RevitTaskUtils.GetElementIdsByRectangle();
-                var faceIds = await RevitTask.Run(uiapp => ElectricalSystemSelector.SelectElectricalSystemsIncludingHidden(uiapp));
+                var faceIds = await RevitTask.Run(uiapp => ElectricalSystemSelector.GetElectricalSystemsIncludingHidden(uiapp));
                 if (faceIds.Any())
                 {
                     await RevitTaskUtils.SetElementIds(faceIds);

@@ -17,8 +17,7 @@ namespace zalrator.ElectricalUtils.Revit.Images
         {
             directory = directory ?? Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string resourcePath = null;
-            // All exceptions are swallowed. A failure before resourcePath is built returns null; a
-            // failure after it returns the path even if nothing was written.
+            // All exceptions are swallowed, and any failure returns null.
             try
             {
                 if (!resourceName.StartsWith(StringPool.GetString37(), System.StringComparison.InvariantCultureIgnoreCase))
@@ -38,7 +37,7 @@ namespace zalrator.ElectricalUtils.Revit.Images
                     }
                 }
             }
-            catch { }
+            catch { resourcePath = null; }
 
             return resourcePath;
         }
