@@ -18,9 +18,9 @@ namespace ElectricalSystemCommands
     internal class ElectricalSystemCollector
     {
         /// <summary>
-        /// useMepSystem switches to TryGetMepSystem, which is called with type 0, so systemType
-        /// plays no part on that path. includeWithSystem also keeps qualifying instances that are
-        /// already connected.
+        /// useMepSystem switches to TryGetMepSystem, which is called with UndefinedSystemType, so
+        /// systemType plays no part on that path. includeWithSystem also keeps qualifying instances
+        /// that are already connected.
         /// </summary>
         public IEnumerable<FamilyInstance> GetOrderedUnsystemedInstances(Document document, IEnumerable<ElementId> elementIds, ElectricalSystemType systemType, bool useMepSystem = false, bool includeWithSystem = false)
         {
@@ -37,7 +37,7 @@ namespace ElectricalSystemCommands
                 {
                     // A false return skips the instance whatever the flags are; true with null is
                     // the unconnected case.
-                    if (this.TryGetMepSystem(familyInstance, out MEPSystem systemident, 0))
+                    if (this.TryGetMepSystem(familyInstance, out MEPSystem systemident, ElectricalSystemType.UndefinedSystemType))
                     {
                         if (systemident is null)
                         {
@@ -93,11 +93,11 @@ namespace ElectricalSystemCommands
         /// electrical connector. The returned system is the first connected MEPSystem in a second
         /// fixed category.
         /// </summary>
-        public bool TryGetMepSystem(FamilyInstance familyInstance, out MEPSystem system, ElectricalSystemType systemType = 0)
+        public bool TryGetMepSystem(FamilyInstance familyInstance, out MEPSystem system, ElectricalSystemType systemType = ElectricalSystemType.UndefinedSystemType)
         {
             system = null;
-            BuiltInCategory builtInCategory = (BuiltInCategory)(-2001120);
-            BuiltInCategory systemCategory = (BuiltInCategory)(-2008101);
+            BuiltInCategory builtInCategory = BuiltInCategory.OST_LightingFixtures;
+            BuiltInCategory systemCategory = BuiltInCategory.OST_SwitchSystem;
             if (familyInstance.Category.Id != new ElementId(builtInCategory)) { return false; }
 
             var connectors = this.GetElectricalConnectors(familyInstance);
@@ -105,8 +105,9 @@ namespace ElectricalSystemCommands
             c.ElectricalSystemType == ElectricalSystemType.PowerCircuit ||
             c.ElectricalSystemType == ElectricalSystemType.PowerBalanced ||
             c.ElectricalSystemType == ElectricalSystemType.PowerUnBalanced)) { return false; }
-            // Zero means no extra filter; any other value also requires a connector of that type.
-            if (systemType != 0)
+            // UndefinedSystemType means no extra filter; any other value also requires a connector of
+            // that type.
+            if (systemType != ElectricalSystemType.UndefinedSystemType)
             {
                 if (!connectors.Any(c => c.ElectricalSystemType == systemType)) { return false; }
             }
@@ -119,16 +120,16 @@ namespace ElectricalSystemCommands
         /// Same shape as TryGetMepSystem but for another category. It looks at undefined-domain
         /// connectors and has no power-connector requirement.
         /// </summary>
-        public bool TryGetMepSystemByCategory(FamilyInstance familyInstance, out MEPSystem system, ElectricalSystemType systemType = 0)
+        public bool TryGetMepSystemByCategory(FamilyInstance familyInstance, out MEPSystem system, ElectricalSystemType systemType = ElectricalSystemType.UndefinedSystemType)
         {
             system = null;
-            BuiltInCategory builtInCategory = (BuiltInCategory)(-2008087);
-            BuiltInCategory systemCategory = (BuiltInCategory)(-2008101);
+            BuiltInCategory builtInCategory = BuiltInCategory.OST_LightingDevices;
+            BuiltInCategory systemCategory = BuiltInCategory.OST_SwitchSystem;
             if (familyInstance.Category.Id != new ElementId(builtInCategory)) { return false; }
 
             var connectors = this.GetConnectors(familyInstance, Domain.DomainUndefined);
 
-            if (systemType != 0)
+            if (systemType != ElectricalSystemType.UndefinedSystemType)
             {
                 if (!connectors.Any(c => c.ElectricalSystemType == systemType)) { return false; }
             }
@@ -193,8 +194,8 @@ namespace ElectricalSystemCommands
             var connector = this.GetElectricalConnectors(familyInstance).FirstOrDefault();
             if (connector != null)
             {
-                firstValue = this.GetAssociatedParameter(connector, (BuiltInParameter)(-1140002))?.AsValueString();
-                secondValue = this.GetAssociatedParameter(connector, (BuiltInParameter)(-1140001))?.AsValueString();
+                firstValue = this.GetAssociatedParameter(connector, BuiltInParameter.RBS_ELEC_VOLTAGE)?.AsValueString();
+                secondValue = this.GetAssociatedParameter(connector, BuiltInParameter.RBS_ELEC_NUMBER_OF_POLES)?.AsValueString();
                 return true;
             }
             return false;
