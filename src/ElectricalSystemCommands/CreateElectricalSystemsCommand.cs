@@ -20,37 +20,37 @@ namespace ElectricalSystemCommands
 {
     internal class CreateElectricalSystemsCommand
     {
-        public static void CreateSystemTypeFive(UIApplication application)
+        public static void CreateDataSystems(UIApplication application)
         {
             new CreateElectricalSystemsCommand().CreateSystems(application, ElectricalSystemType.Data);
         }
 
-        public static void CreateSystemTypeNine(UIApplication application)
+        public static void CreateTelephoneSystems(UIApplication application)
         {
             new CreateElectricalSystemsCommand().CreateSystems(application, ElectricalSystemType.Telephone);
         }
 
-        public static void CreateSystemTypeTen(UIApplication application)
+        public static void CreateSecuritySystems(UIApplication application)
         {
             new CreateElectricalSystemsCommand().CreateSystems(application, ElectricalSystemType.Security);
         }
 
-        public static void CreateSystemTypeEleven(UIApplication application)
+        public static void CreateFireAlarmSystems(UIApplication application)
         {
             new CreateElectricalSystemsCommand().CreateSystems(application, ElectricalSystemType.FireAlarm);
         }
 
-        public static void CreateSystemTypeTwelve(UIApplication application)
+        public static void CreateNurseCallSystems(UIApplication application)
         {
             new CreateElectricalSystemsCommand().CreateSystems(application, ElectricalSystemType.NurseCall);
         }
 
-        public static void CreateSystemTypeThirteen(UIApplication application)
+        public static void CreateControlsSystems(UIApplication application)
         {
             new CreateElectricalSystemsCommand().CreateSystems(application, ElectricalSystemType.Controls);
         }
 
-        public static void CreateSystemTypeFourteen(UIApplication application)
+        public static void CreateCommunicationSystems(UIApplication application)
         {
             new CreateElectricalSystemsCommand().CreateSystems(application, ElectricalSystemType.Communication);
         }

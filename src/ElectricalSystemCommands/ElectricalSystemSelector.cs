@@ -23,19 +23,19 @@ namespace ElectricalSystemCommands
 
         public static IList<ElementId> SelectElectricalSystems(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.PowerCircuit, false);
 
-        public static IList<ElementId> GetSystemsOfType5(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.Data, false);
+        public static IList<ElementId> SelectDataSystems(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.Data, false);
 
-        public static IList<ElementId> SelectSystemsOfType9(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.Telephone, false);
+        public static IList<ElementId> SelectTelephoneSystems(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.Telephone, false);
 
-        public static IList<ElementId> GetSystemsOfType10(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.Security, false);
+        public static IList<ElementId> SelectSecuritySystems(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.Security, false);
 
-        public static IList<ElementId> SelectSystemsOfType11(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.FireAlarm, false);
+        public static IList<ElementId> SelectFireAlarmSystems(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.FireAlarm, false);
 
-        public static IList<ElementId> GetSystemsOfType12(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.NurseCall, false);
+        public static IList<ElementId> SelectNurseCallSystems(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.NurseCall, false);
 
-        public static IList<ElementId> SelectSystemsOfType13(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.Controls, false);
+        public static IList<ElementId> SelectControlsSystems(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.Controls, false);
 
-        public static IList<ElementId> GetSystemsOfType14(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.Communication, false);
+        public static IList<ElementId> SelectCommunicationSystems(UIApplication uiapp) => SelectSystems(uiapp, ElectricalSystemType.Communication, false);
 
         /// <summary>
         /// These two wrappers differ from the ones above only in passing true for onlySelected.

@@ -216,9 +216,9 @@ namespace zalrator.ElectricalUtils.Tests
             Assert.Equal(new[] { far.Id, near.Id, circuited.Id }, selection.GetElementIds());
             Assert.Empty(ElectricalSystemSelector.GetElectricalSystemsIncludingHidden(uiapp));
             Assert.Equal(new[] { far.Id, near.Id, circuited.Id }, selection.GetElementIds());
-            Assert.Equal(new[] { near.Id, far.Id }, ElectricalSystemSelector.GetSystemsOfType5(uiapp));
+            Assert.Equal(new[] { near.Id, far.Id }, ElectricalSystemSelector.SelectDataSystems(uiapp));
             Assert.Equal(new[] { near.Id, far.Id }, selection.GetElementIds());
-            Assert.Empty(ElectricalSystemSelector.SelectSystemsOfType9(uiapp));
+            Assert.Empty(ElectricalSystemSelector.SelectTelephoneSystems(uiapp));
             Assert.Empty(selection.GetElementIds());
         }
 

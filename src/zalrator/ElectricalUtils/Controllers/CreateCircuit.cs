@@ -146,37 +146,37 @@ namespace zalrator.ElectricalUtils.Controllers
         {
             // This method and the six below each run one system-creation command on the current
             // state, with no selection handling.
-            return RevitTask.Run(uiapp => CreateElectricalSystemsCommand.CreateSystemTypeFive(uiapp));
+            return RevitTask.Run(uiapp => CreateElectricalSystemsCommand.CreateDataSystems(uiapp));
         }
 
         public static Task Telephone()
         {
-            return RevitTask.Run(uiapp => CreateElectricalSystemsCommand.CreateSystemTypeNine(uiapp));
+            return RevitTask.Run(uiapp => CreateElectricalSystemsCommand.CreateTelephoneSystems(uiapp));
         }
 
         public static Task Security()
         {
-            return RevitTask.Run(uiapp => CreateElectricalSystemsCommand.CreateSystemTypeTen(uiapp));
+            return RevitTask.Run(uiapp => CreateElectricalSystemsCommand.CreateSecuritySystems(uiapp));
         }
 
         public static Task FireAlarm()
         {
-            return RevitTask.Run(uiapp => CreateElectricalSystemsCommand.CreateSystemTypeEleven(uiapp));
+            return RevitTask.Run(uiapp => CreateElectricalSystemsCommand.CreateFireAlarmSystems(uiapp));
         }
 
         public static Task NurseCall()
         {
-            return RevitTask.Run(uiapp => CreateElectricalSystemsCommand.CreateSystemTypeTwelve(uiapp));
+            return RevitTask.Run(uiapp => CreateElectricalSystemsCommand.CreateNurseCallSystems(uiapp));
         }
 
         public static Task Controls()
         {
-            return RevitTask.Run(uiapp => CreateElectricalSystemsCommand.CreateSystemTypeThirteen(uiapp));
+            return RevitTask.Run(uiapp => CreateElectricalSystemsCommand.CreateControlsSystems(uiapp));
         }
 
         public static Task Communication()
         {
-            return RevitTask.Run(uiapp => CreateElectricalSystemsCommand.CreateSystemTypeFourteen(uiapp));
+            return RevitTask.Run(uiapp => CreateElectricalSystemsCommand.CreateCommunicationSystems(uiapp));
         }
 
         /// <summary>
