@@ -28,14 +28,14 @@ namespace ElectricalSystemCommands
             UIDocument uidoc = _uiapp.ActiveUIDocument;
             Document document = uidoc.Document;
 
-            ConnectorHelper connector = new ConnectorHelper();
+            ConnectorHelper connectorHelper = new ConnectorHelper();
             ElementTagger tagger = new ElementTagger();
 
-            ElementSelector selectCommands = new ElementSelector();
-            IEnumerable<Element> familyInstanceNull = selectCommands.GetElements(uidoc, true);
+            ElementSelector elementSelector = new ElementSelector();
+            IEnumerable<Element> elements = elementSelector.GetElements(uidoc, true);
 
-            familyInstanceNull = familyInstanceNull.Where((e) => connector.GetConnectors(e, Domain.DomainPiping).Any());
-            if (!familyInstanceNull.Any())
+            elements = elements.Where((e) => connectorHelper.GetConnectors(e, Domain.DomainPiping).Any());
+            if (!elements.Any())
             {
                 return;
             }
@@ -46,7 +46,7 @@ namespace ElectricalSystemCommands
             {
                 transaction.Start(StringPool.GetString27());
 
-                foreach (Element e in familyInstanceNull)
+                foreach (Element e in elements)
                 {
                     tagger.TagElement(document, e);
                 }
@@ -74,30 +74,28 @@ namespace ElectricalSystemCommands
         private XYZ GetElementTagPosition(Element element)
         {
             View view = element.Document.ActiveView;
-            XYZ xyz1 = this.GetElementPosition(element);
-            XYZ position = xyz1;
+            XYZ tagPoint = this.GetElementPosition(element);
+            XYZ position = tagPoint;
             BoundingBoxXYZ boundingBoxXyz = element.get_BoundingBox(view);
             if (boundingBoxXyz != null)
-                xyz1 = (boundingBoxXyz.Max + boundingBoxXyz.Min) / 2.0;
-            double num1 = 0.4;
-            double num2 = num1 * ((double)view.Scale / 100.0);
+                tagPoint = (boundingBoxXyz.Max + boundingBoxXyz.Min) / 2.0;
+            double offset = 0.4;
+            double scaledOffset = offset * (view.Scale / 100.0);
             // The offset is 0.4 times the view scale over 100, divided by 0.3048 to turn metres
             // into feet, Revit's internal length unit. At 1:100 it is 0.4 / 0.3048 ≈ 1.31 ft, and
             // at 1:50 it is about 0.66 ft.
-            double num3 = num2 / 0.3048;
-            if (element is FamilyInstance)
+            double offsetFeet = scaledOffset / 0.3048;
+            if (element is FamilyInstance familyInstance)
             {
-                FamilyInstance familyInstance = element as FamilyInstance;
-                XYZ xyz2 = xyz1;
-                XYZ xyz3 = xyz2 - new XYZ(0.0, 0.0, xyz2.Z);
+                XYZ tagPlanPoint = tagPoint - new XYZ(0.0, 0.0, tagPoint.Z);
                 position -= new XYZ(0.0, 0.0, position.Z);
                 // Only plan positions are compared, with Z set to zero. If the box centre lies
                 // more than 0.1 ft from the location point, the tag point moves by the offset
                 // along the instance's facing direction.
-                if (position.DistanceTo(xyz3) > 0.1)
-                    xyz1 = xyz1 + num3 * familyInstance.FacingOrientation;
+                if (position.DistanceTo(tagPlanPoint) > 0.1)
+                    tagPoint = tagPoint + offsetFeet * familyInstance.FacingOrientation;
             }
-            return xyz1;
+            return tagPoint;
         }
 
         private XYZ GetElementPosition(Element element)
@@ -109,14 +107,14 @@ namespace ElectricalSystemCommands
                 {
                     if (element is FamilyInstance)
                     {
-                        BoundingBoxXYZ boundingBoxXyz = element.get_BoundingBox((View)null);
+                        BoundingBoxXYZ boundingBoxXyz = element.get_BoundingBox(null);
                         if (boundingBoxXyz != null)
                         {
                             // A point-based instance keeps its location X and Y but takes the
                             // mid-height of its model bounding box.
-                            double num = (boundingBoxXyz.Max.Z + boundingBoxXyz.Min.Z) / 2.0;
+                            double midHeight = (boundingBoxXyz.Max.Z + boundingBoxXyz.Min.Z) / 2.0;
                             XYZ point = locationPoint.Point;
-                            return new XYZ(point.X, point.Y, num);
+                            return new XYZ(point.X, point.Y, midHeight);
                         }
                     }
                     return locationPoint.Point;

@@ -37,9 +37,9 @@ namespace ElectricalSystemCommands
                 {
                     // A false return skips the instance whatever the flags are; true with null is
                     // the unconnected case.
-                    if (this.TryGetMepSystem(familyInstance, out MEPSystem systemident, ElectricalSystemType.UndefinedSystemType))
+                    if (this.TryGetMepSystem(familyInstance, out MEPSystem mepSystem, ElectricalSystemType.UndefinedSystemType))
                     {
-                        if (systemident is null)
+                        if (mepSystem is null)
                         {
                             result.Add(familyInstance);
                         }
@@ -83,8 +83,8 @@ namespace ElectricalSystemCommands
             }
             // Owners of every connector the instance's electrical connectors reference; the
             // connected circuit is sought among these owners.
-            var electricalSystem = connectors.SelectMany(this.GetConnectedOwners);
-            system = electricalSystem.OfType<ElectricalSystem>().FirstOrDefault(i => i.SystemType == systemType);
+            var owners = connectors.SelectMany(this.GetConnectedOwners);
+            system = owners.OfType<ElectricalSystem>().FirstOrDefault(i => i.SystemType == systemType);
             return true;
         }
 
@@ -111,8 +111,8 @@ namespace ElectricalSystemCommands
             {
                 if (!connectors.Any(c => c.ElectricalSystemType == systemType)) { return false; }
             }
-            var electricalSystem = connectors.SelectMany(this.GetConnectedOwners);
-            system = electricalSystem.OfType<MEPSystem>().FirstOrDefault(i => i.Category.Id == new ElementId(systemCategory));
+            var owners = connectors.SelectMany(this.GetConnectedOwners);
+            system = owners.OfType<MEPSystem>().FirstOrDefault(i => i.Category.Id == new ElementId(systemCategory));
             return true;
         }
 
@@ -134,8 +134,8 @@ namespace ElectricalSystemCommands
                 if (!connectors.Any(c => c.ElectricalSystemType == systemType)) { return false; }
             }
 
-            var electricalSystem = connectors.SelectMany(this.GetConnectedOwners);
-            system = electricalSystem.OfType<MEPSystem>().FirstOrDefault(i => i.Category.Id == new ElementId(systemCategory));
+            var owners = connectors.SelectMany(this.GetConnectedOwners);
+            system = owners.OfType<MEPSystem>().FirstOrDefault(i => i.Category.Id == new ElementId(systemCategory));
 
             return true;
         }
@@ -160,21 +160,20 @@ namespace ElectricalSystemCommands
             var familyInstances = elementIds.Select(document.GetElement).OfType<FamilyInstance>().ToList();
             foreach (var familyInstance in familyInstances)
             {
-                var s = this.TryGetConnectorParameterValues(familyInstance, out string r0, out string s0);
-                if (s)
+                if (this.TryGetConnectorParameterValues(familyInstance, out string voltage, out string poles))
                 {
-                    if (!string.IsNullOrEmpty(r0))
+                    if (!string.IsNullOrEmpty(voltage))
                     {
-                        if (r0.CompareTo(firstValue) > 0)
+                        if (voltage.CompareTo(firstValue) > 0)
                         {
-                            firstValue = r0;
+                            firstValue = voltage;
                         }
                     }
-                    if (!string.IsNullOrEmpty(s0))
+                    if (!string.IsNullOrEmpty(poles))
                     {
-                        if (s0.CompareTo(secondValue) > 0)
+                        if (poles.CompareTo(secondValue) > 0)
                         {
-                            secondValue = s0;
+                            secondValue = poles;
                         }
                     }
                 }

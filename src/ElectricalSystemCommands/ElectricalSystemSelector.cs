@@ -63,14 +63,14 @@ namespace ElectricalSystemCommands
             Document doc = uidoc.Document;
             Selection selection = uidoc.Selection;
 
-            ElectricalSystemCollector request = new ElectricalSystemCollector();
+            ElectricalSystemCollector collector = new ElectricalSystemCollector();
             // The current selection ids are always passed, whatever onlySelected is, and the last
             // argument is always false.
-            var familyInstance = request.GetOrderedUnsystemedInstances(doc, selection.GetElementIds(), electricalSystemType, onlySelected, false);
+            var familyInstances = collector.GetOrderedUnsystemedInstances(doc, selection.GetElementIds(), electricalSystemType, onlySelected, false);
 
             // Systems with equal GetLength values keep the collector's order, because OrderBy is a
             // stable sort.
-            return familyInstance.OrderBy(OriginUtils.GetLength).Select(e => e.Id).ToList();
+            return familyInstances.OrderBy(OriginUtils.GetLength).Select(e => e.Id).ToList();
         }
     }
 }
