@@ -110,8 +110,6 @@ namespace zalrator.ElectricalUtils.Automation
             {
                 var childs = electricalWindow.GetAllChilds();
 
-                var elementList = childs.FindFirstAutomationId(Values.Electrical_ComboBox_List);
-
                 var elementPoles = childs.FindFirstAutomationId(Values.Electrical_ComboBox_Poles);
                 var elementVoltage = childs.FindFirstAutomationId(Values.Electrical_ComboBox_Voltage);
 
@@ -119,23 +117,23 @@ namespace zalrator.ElectricalUtils.Automation
 
                 // A false result still counts when the combo box already shows the wanted value;
                 // voltage below is checked the same way.
-                bool voltageSelect = elementPoles.Invoke(Poles);
-                if (!voltageSelect)
+                bool polesSelected = elementPoles.Invoke(Poles);
+                if (!polesSelected)
                 {
-                    if ((elementPoles.GetValue() as string) == Poles)
-                        voltageSelect = true;
+                    if (elementPoles.GetValue() == Poles)
+                        polesSelected = true;
                 }
 
-                bool listSelect = elementVoltage.Invoke(Voltage);
-                if (!listSelect)
+                bool voltageSelected = elementVoltage.Invoke(Voltage);
+                if (!voltageSelected)
                 {
-                    if ((elementVoltage.GetValue() as string) == Voltage)
-                        listSelect = true;
+                    if (elementVoltage.GetValue() == Voltage)
+                        voltageSelected = true;
                 }
 
                 // The add button is pressed only when both combo boxes hold the wanted values and
                 // PressOk is true; otherwise the dialog stays open.
-                if (listSelect && voltageSelect)
+                if (voltageSelected && polesSelected)
                 {
                     if (PressOk)
                         elementOk.Invoke();

@@ -3,8 +3,8 @@
  * selection, gathers electrical ids from ElectricalSystemSelector, fills any missing voltage and
  * pole values from that selection, then runs the automated power command once for all ids or once
  * per id, and finally puts the saved selection back. When no ids are found it hands over to
- * PanelConnector. Voltage, Poles and pressOk are captured by the local functions, so values read
- * from one created circuit carry into the next. Switch follows the same select-then-automate path,
+ * PanelConnector. The voltage, poles and pressOk parameters are captured by the local functions,
+ * so values read from one created circuit carry into the next. Switch follows the same select-then-automate path,
  * and the other public methods each run one system-creation command.
  */
 namespace zalrator.ElectricalUtils.Controllers
@@ -32,10 +32,10 @@ namespace zalrator.ElectricalUtils.Controllers
             return Power(RevitDispatcher.Run(() => zalrator.ElectricalUtils.Revit.Extensions.KeyboardUtils.IsShiftOrCtrlDown()));
         }
         /// <summary>
-        /// Voltage and Poles passed by the caller win over values read from the selection, because
-        /// those are only copied in when the parameter is null or empty.
+        /// The voltage and poles passed by the caller win over values read from the selection,
+        /// because those are only copied in when the parameter is null or empty.
         /// </summary>
-        public static Task Power(bool isShiftForEachCircuit, string Voltage = null, string Poles = null, bool pressOk = false)
+        public static Task Power(bool isShiftForEachCircuit, string voltage = null, string poles = null, bool pressOk = false)
         {
             return RevitDispatcher.RunAsync(async () =>
             {
@@ -43,26 +43,26 @@ namespace zalrator.ElectricalUtils.Controllers
                 try
                 {
                     elementIds = await RevitTaskUtils.GetElementIdsByRectangle();
-                    var faceIds = await RevitTask.Run(uiapp => ElectricalSystemSelector.GetElectricalSystems(uiapp));
-                    if (faceIds.Any())
+                    var instanceIds = await RevitTask.Run(uiapp => ElectricalSystemSelector.GetElectricalSystems(uiapp));
+                    if (instanceIds.Any())
                     {
                         // The ids must be selected before ReadSelectionParametersAsync runs,
                         // because it reads its input from uidoc.Selection.
-                        await RevitTaskUtils.SetElementIds(faceIds);
+                        await RevitTaskUtils.SetElementIds(instanceIds);
                         await ReadSelectionParametersAsync();
                         if (isShiftForEachCircuit)
                         {
-                            while (faceIds.Any())
+                            while (instanceIds.Any())
                             {
                                 // Each id is taken from the front and removed before it is used,
                                 // so the loop ends after one pass per id. For ids [A, B], A is
                                 // selected and powered, then B.
-                                var nextFace = faceIds.FirstOrDefault();
-                                faceIds.Remove(nextFace);
+                                var nextId = instanceIds.FirstOrDefault();
+                                instanceIds.Remove(nextId);
 
                                 // Only the current id is selected, so the automated command sees a
                                 // single element.
-                                await RevitTaskUtils.SetElementIds(nextFace);
+                                await RevitTaskUtils.SetElementIds(nextId);
                                 await CreateCircuitAsync();
                             }
                         }
@@ -88,17 +88,17 @@ namespace zalrator.ElectricalUtils.Controllers
                         var selection = uidoc.Selection.GetElementIds();
 
                         // Values are copied only when the lookup succeeds. For example, with
-                        // Voltage already "120 V" and a selection maximum of "208 V", Voltage
-                        // stays "120 V", while a null Poles takes the found value.
-                        if (new ElectricalSystemCollector().TryGetMaxParameterValues(document, selection, out var Voltage2, out var Poles2))
+                        // voltage already "120 V" and a selection maximum of "208 V", voltage
+                        // stays "120 V", while a null poles takes the found value.
+                        if (new ElectricalSystemCollector().TryGetMaxParameterValues(document, selection, out var maxVoltage, out var maxPoles))
                         {
-                            if (!string.IsNullOrEmpty(Voltage2) && string.IsNullOrEmpty(Voltage))
+                            if (!string.IsNullOrEmpty(maxVoltage) && string.IsNullOrEmpty(voltage))
                             {
-                                Voltage = Voltage2;
+                                voltage = maxVoltage;
                             }
-                            if (!string.IsNullOrEmpty(Poles2) && string.IsNullOrEmpty(Poles))
+                            if (!string.IsNullOrEmpty(maxPoles) && string.IsNullOrEmpty(poles))
                             {
-                                Poles = Poles2;
+                                poles = maxPoles;
                             }
                         }
                     });
@@ -106,34 +106,34 @@ namespace zalrator.ElectricalUtils.Controllers
 
                 async Task CreateCircuitAsync()
                 {
-                    // The interceptor is built from Voltage, Poles and pressOk as they stand for
+                    // The interceptor is built from voltage, poles and pressOk as they stand for
                     // this pass and is disposed after the command, so each pass uses the latest
                     // values.
-                    using (var electricalInterceptor = new RevitAutomationElectricalInterceptor(Voltage, Poles, pressOk))
+                    using (var electricalInterceptor = new RevitAutomationElectricalInterceptor(voltage, poles, pressOk))
                     {
                         DocumentChangedTimeoutEvents documentChanged = await RevitTaskTimeout.RunAsync(uiapp => RevitAutomation.PowerCommand());
 
-                        var elementItem = documentChanged.GetAddedElementIds(new ElementCategoryFilter(BuiltInCategory.OST_ElectricalCircuit));
+                        var circuitIds = documentChanged.GetAddedElementIds(new ElementCategoryFilter(BuiltInCategory.OST_ElectricalCircuit));
                         // A command that adds no circuit element throws here with a localized
                         // message.
-                        if (elementItem.Count == 0)
+                        if (circuitIds.Count == 0)
                             throw new Exception(global::Resources.StringPool.GetString334());
 
                         await RevitTask.Run(uiapp =>
                         {
-                            var electricalSystem = documentChanged.GetAddedElementIds()
+                            var electricalSystems = documentChanged.GetAddedElementIds()
                             .Select(elementId => uiapp.ActiveUIDocument.Document.GetElement(elementId))
                             .OfType<ElectricalSystem>();
 
                             // If several systems were added, the last one's values are kept. After
                             // the first pass pressOk is true, so later per-id passes reuse the
                             // voltage and poles of the circuit just made.
-                            foreach (var item in electricalSystem)
+                            foreach (var electricalSystem in electricalSystems)
                             {
                                 // AsValueString gives the formatted display text, and that text is
                                 // what is passed to the next interceptor.
-                                Voltage = item.get_Parameter(BuiltInParameter.RBS_ELEC_VOLTAGE).AsValueString();
-                                Poles = item.get_Parameter(BuiltInParameter.RBS_ELEC_NUMBER_OF_POLES).AsValueString();
+                                voltage = electricalSystem.get_Parameter(BuiltInParameter.RBS_ELEC_VOLTAGE).AsValueString();
+                                poles = electricalSystem.get_Parameter(BuiltInParameter.RBS_ELEC_NUMBER_OF_POLES).AsValueString();
                                 pressOk = true;
                             }
                         });
@@ -184,30 +184,29 @@ namespace zalrator.ElectricalUtils.Controllers
         /// and replaces the selection only when at least one id was found. An empty result leaves
         /// the selection unchanged.
         /// </summary>
-        static void Test(UIApplication uiapp)
+        static void SelectSwitchSystems(UIApplication uiapp)
         {
             var collector = new ElectricalSystemCollector();
             var uidoc = uiapp.ActiveUIDocument;
-            var Document = uidoc.Document;
+            var document = uidoc.Document;
             var selection = uidoc.Selection;
 
-            var list = selection.GetElementIds().Select(Document.GetElement);
-            var elements = list.OfType<FamilyInstance>();
-            var services = new List<ElementId>();
+            var elements = selection.GetElementIds().Select(document.GetElement).OfType<FamilyInstance>();
+            var systemIds = new List<ElementId>();
             foreach (var element in elements)
             {
                 if (collector.TryGetMepSystem(element, out MEPSystem system, ElectricalSystemType.UndefinedSystemType) && system is object)
                 {
-                    services.Add(system.Id);
+                    systemIds.Add(system.Id);
                 }
-                if (collector.TryGetMepSystemByCategory(element, out MEPSystem system2, ElectricalSystemType.UndefinedSystemType) && system2 is object)
+                if (collector.TryGetMepSystemByCategory(element, out MEPSystem systemByCategory, ElectricalSystemType.UndefinedSystemType) && systemByCategory is object)
                 {
-                    services.Add(system2.Id);
+                    systemIds.Add(systemByCategory.Id);
                 }
             }
-            if (services.Any())
+            if (systemIds.Any())
             {
-                selection.SetElementIds(services);
+                selection.SetElementIds(systemIds);
             }
         }
 
@@ -218,17 +217,17 @@ namespace zalrator.ElectricalUtils.Controllers
                 // The returned ids are discarded, so unlike Power this command does not restore
                 // the earlier selection.
                 await RevitTaskUtils.GetElementIdsByRectangle();
-                var faceIds = await RevitTask.Run(uiapp => ElectricalSystemSelector.GetElectricalSystemsIncludingHidden(uiapp));
-                if (faceIds.Any())
+                var instanceIds = await RevitTask.Run(uiapp => ElectricalSystemSelector.GetElectricalSystemsIncludingHidden(uiapp));
+                if (instanceIds.Any())
                 {
-                    await RevitTaskUtils.SetElementIds(faceIds);
+                    await RevitTaskUtils.SetElementIds(instanceIds);
                     await RevitTask.Run(() => RevitAutomation.SwitchCommand());
                 }
                 else
                 {
-                    // When no ids are found, the Test lookup selects the systems of the selected
-                    // family instances instead.
-                    await RevitTask.Run(uiapp => Test(uiapp));
+                    // When no ids are found, SelectSwitchSystems selects the systems of the
+                    // selected family instances instead.
+                    await RevitTask.Run(uiapp => SelectSwitchSystems(uiapp));
                 }
             });
         }

@@ -23,27 +23,21 @@ namespace zalrator.ElectricalUtils.Automation.Commands
     {
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elementSet)
         {
-            var uiDocument = commandData.Application.ActiveUIDocument;
-            var document = uiDocument.Document;
-            var activeView = uiDocument.ActiveView;
-
-            var elements = uiDocument.Selection.GetElementIds().Select(d => document.GetElement(d));
-
             // The work is started and not awaited, so Execute returns Succeeded at once while the
             // loop continues on the dispatcher.
             _ = RevitDispatcher.RunAsync(async () =>
             {
-                string Electrical_Label_Voltage = null;
-                string Electrical_Label_Poles = null;
+                string voltage = null;
+                string poles = null;
 
-                List<ElementId> listSelect = await RevitTaskUtils.GetElementIds();
-                IList<ElementId> ElementsSelect = await RevitTask.Run<IList<ElementId>>(ElectricalSystemSelector.SelectElectricalSystems);
+                List<ElementId> selectedIds = await RevitTaskUtils.GetElementIds();
+                IList<ElementId> instanceIds = await RevitTask.Run<IList<ElementId>>(ElectricalSystemSelector.SelectElectricalSystems);
 
-                while (ElementsSelect.Any())
+                while (instanceIds.Any())
                 {
-                    var elementId = ElementsSelect.FirstOrDefault();
+                    var elementId = instanceIds.FirstOrDefault();
 
-                    ElementsSelect.Remove(elementId);
+                    instanceIds.Remove(elementId);
                     await RevitTaskUtils.SetElementIds(elementId);
 
                     try
@@ -51,7 +45,7 @@ namespace zalrator.ElectricalUtils.Automation.Commands
                         // The first pass has null labels, so the interceptor leaves the dialog to
                         // the user. If that circuit then reads voltage "120 V" and poles "1", each
                         // later pass fills in those strings and presses add.
-                        using (var interceptor = new RevitAutomationElectricalInterceptor(Electrical_Label_Voltage, Electrical_Label_Poles))
+                        using (var interceptor = new RevitAutomationElectricalInterceptor(voltage, poles))
                         {
                             // The returned events are read below for the ids of the elements the
                             // command added.
@@ -67,8 +61,8 @@ namespace zalrator.ElectricalUtils.Automation.Commands
                                 // the previous values are kept.
                                 foreach (var system in systems)
                                 {
-                                    Electrical_Label_Voltage = system.get_Parameter(BuiltInParameter.RBS_ELEC_VOLTAGE).AsValueString();
-                                    Electrical_Label_Poles = system.get_Parameter(BuiltInParameter.RBS_ELEC_NUMBER_OF_POLES).AsValueString();
+                                    voltage = system.get_Parameter(BuiltInParameter.RBS_ELEC_VOLTAGE).AsValueString();
+                                    poles = system.get_Parameter(BuiltInParameter.RBS_ELEC_NUMBER_OF_POLES).AsValueString();
                                 }
                             });
                         }
@@ -82,7 +76,7 @@ namespace zalrator.ElectricalUtils.Automation.Commands
                     }
                 }
 
-                await RevitTaskUtils.SetElementIds(listSelect);
+                await RevitTaskUtils.SetElementIds(selectedIds);
             });
 
             return Result.Succeeded;
