@@ -31,8 +31,6 @@ namespace ElectricalSystemCommands
         public void SelectConnectedElements()
         {
             UIDocument uiDocument = uiApplication.ActiveUIDocument;
-            Document document = uiDocument.Document;
-            View view = uiDocument.ActiveView;
             Selection selection = uiDocument.Selection;
 
             ConnectorHelper connectorHelper = new ConnectorHelper();
@@ -62,10 +60,8 @@ namespace ElectricalSystemCommands
                 List<ElementId> connectedIds = connectedElements.Select(x => x.Id).Distinct().ToList();
 
                 List<ElementId> selectedIds = selection.GetElementIds().ToList();
-                int previousCount = selectedIds.Count;
                 selectedIds.AddRange(connectedIds);
                 selection.SetElementIds(selectedIds);
-                int selectedCount = selection.GetElementIds().Count;
 
                 // Checked after the selection is set, so ReconnectByOrigin sees the circuits just
                 // added.
@@ -120,7 +116,6 @@ namespace ElectricalSystemCommands
         {
             UIDocument uiDocument = uiApplication.ActiveUIDocument;
             Document document = uiDocument.Document;
-            View view = uiDocument.ActiveView;
 
             Selection selection = uiDocument.Selection;
             IEnumerable<ElectricalSystem> electricalSystems = selection.GetElementIds().Select(document.GetElement).OfType<ElectricalSystem>();

@@ -20,8 +20,6 @@ namespace zalrator.ElectricalUtils.Automation.Commands
     {
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elementSet)
         {
-            var app = commandData.Application;
-
             RevitDispatcher.Run(() =>
             {
                 var root = AutomationElement.FromHandle(ComponentManager.ApplicationWindow);
@@ -59,12 +57,10 @@ namespace zalrator.ElectricalUtils.Automation.Commands
                 var root = AutomationElement.FromHandle(ComponentManager.ApplicationWindow);
                 var findAll = root.GetAllChilds<InvokePattern>();
                 var tryOpen = findAll.FirstOrDefault(i => i.GetAutomationId() == Values.ID_Button_Power_Last);
-                var tryPower = findAll.FirstOrDefault(i => i.GetAutomationId() == Values.ID_Button_Power_Menu_Power);
                 // Nothing is invoked when no element has exactly the last-power id, or when the
                 // element found is disabled.
                 if (tryOpen is null) return false;
-                var itemOpen = tryOpen;
-                return itemOpen.IsEnabled() && itemOpen.Invoke();
+                return tryOpen.IsEnabled() && tryOpen.Invoke();
             });
 
             return Result.Succeeded;

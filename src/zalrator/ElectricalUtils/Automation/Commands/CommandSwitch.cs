@@ -12,8 +12,6 @@ namespace zalrator.ElectricalUtils.Automation.Commands
     {
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elementSet)
         {
-            var app = commandData.Application;
-
             RevitAutomation.SwitchCommand();
 
             return Result.Succeeded;

@@ -13,8 +13,6 @@ namespace zalrator.ElectricalUtils.Automation.Commands
     {
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elementSet)
         {
-            var app = commandData.Application;
-
             RevitAutomation.SwitchDisconnectCommand();
             RevitAutomation.SwitchSelectCommand();
 

@@ -33,8 +33,6 @@ namespace zalrator.ElectricalUtils.Revit.Commands.Tests
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             var uidoc = commandData.Application.ActiveUIDocument;
-            var doc = uidoc.Document;
-            var view = uidoc.ActiveView;
             var selection = uidoc.Selection;
 
             selection.SetElementIds(ConnectedElementIds.ToList());

@@ -20,10 +20,6 @@ namespace zalrator.ElectricalUtils.Revit.Commands.Tests
             if (uiapp.ActiveUIDocument.Document == null) return false;
             if (uiapp.ActiveUIDocument.Document.IsFamilyDocument) return false;
 
-            var uidoc = uiapp.ActiveUIDocument;
-            var doc = uidoc.Document;
-            var selection = uidoc.Selection;
-
             // UnusedSystemIds is null until CommandHasPower.IsCommandAvailable has run at least
             // once, so this command stays unavailable until then.
             if (CommandHasPower.UnusedSystemIds is null)
@@ -35,8 +31,6 @@ namespace zalrator.ElectricalUtils.Revit.Commands.Tests
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elementSet)
         {
             var uidoc = commandData.Application.ActiveUIDocument;
-            var doc = uidoc.Document;
-            var view = uidoc.ActiveView;
             var selection = uidoc.Selection;
 
             // ToList enumerates the stored query again, so circuits are recounted now, over the

@@ -19,8 +19,6 @@ namespace zalrator.ElectricalUtils.Revit.Commands.Tests
     {
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elementSet)
         {
-            var uiapp = commandData.Application;
-
             RibbonItem item = RibbonCommands.FindRibbonItem(StringPool.GetString63());
             Console.WriteLine(item);
             RibbonCommands.PerformClick(item);

@@ -18,8 +18,6 @@ namespace zalrator.ElectricalUtils.Revit.Commands.Tests
     {
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elementSet)
         {
-            var uiapp = commandData.Application;
-
             foreach (var image in new[] {
                 Ribbon.Power,
                 Ribbon.Telephone,

@@ -13,8 +13,6 @@ namespace zalrator.ElectricalUtils.Revit.Commands.Tests
     {
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elementSet)
         {
-            var uiapp = commandData.Application;
-
             UIThemeManager.CurrentTheme = UIThemeManager.CurrentTheme == UITheme.Dark
                 ? UITheme.Light
                 : UITheme.Dark;
