@@ -68,14 +68,14 @@ namespace Autodesk.Revit.UI
         /// A fresh RibbonItemEventArgs exposes a UIApplication, which lets static code reach the
         /// running session without command data; it is read once, at type initialization.
         /// </summary>
-        private static readonly UIApplication uIApplication = new RibbonItemEventArgs().Application;
+        private static readonly UIApplication uiApplication = new RibbonItemEventArgs().Application;
         /// <summary>
-        /// Must stay below uIApplication: static initializers run in text order, and if this ran
+        /// Must stay below uiApplication: static initializers run in text order, and if this ran
         /// first, UIApplication would be null and GetType would throw during type initialization.
         /// </summary>
-        private static readonly UIControlledApplication uIControlledApplication = GetUIControlledApplication();
-        public static UIApplication UIApplication => uIApplication;
-        public static UIControlledApplication UIControlledApplication => uIControlledApplication;
+        private static readonly UIControlledApplication uiControlledApplication = GetUIControlledApplication();
+        public static UIApplication UIApplication => uiApplication;
+        public static UIControlledApplication UIControlledApplication => uiControlledApplication;
         public static bool IsInContext => IsContextUI(UIApplication);
         private static UIControlledApplication GetUIControlledApplication()
         {
@@ -137,10 +137,10 @@ namespace zalrator.ElectricalUtils
         /// Every call reads or writes the file directly, with no in-memory cache, so a change
         /// written by other code is seen on the next Get.
         /// </summary>
-        private static readonly FileResourcesJson<ConfigurationData> fiileResourcesJson = new FileResourcesJson<ConfigurationData>(StringPool.GetString0());
+        private static readonly FileResourcesJson<ConfigurationData> fileResourcesJson = new FileResourcesJson<ConfigurationData>(StringPool.GetString0());
         public static bool Set(ConfigurationData data)
         {
-            return fiileResourcesJson.Set(data);
+            return fileResourcesJson.Set(data);
         }
         /// <summary>
         /// Read-modify-write: loads current data or defaults, lets the action change it in place,
@@ -148,11 +148,11 @@ namespace zalrator.ElectricalUtils
         /// </summary>
         public static bool Update(Action<ConfigurationData> action)
         {
-            return fiileResourcesJson.Update(action);
+            return fileResourcesJson.Update(action);
         }
         public static ConfigurationData Get()
         {
-            return fiileResourcesJson.Get();
+            return fileResourcesJson.Get();
         }
     }
     public class ConfigurationData

@@ -16,7 +16,6 @@ using zalrator.ElectricalUtils.Revit.Extensions;
 using zalrator.Revit.Async;
 using zalrator.Revit.UI;
 using zalrator.Revit.UI.ContextMenu;
-using System.Linq;
 
 namespace zalrator.ElectricalUtils.Revit
 {
@@ -40,7 +39,7 @@ namespace zalrator.ElectricalUtils.Revit
             // The pulldown title comes from the same pooled string as panelName. Its items list
             // the tag, select and remove commands first, followed by the nine circuit system
             // types.
-            var PulldownButton = RibbonThemedPanel.CreatePulldownButton(StringPool.GetString28(),
+            var pulldownButton = RibbonThemedPanel.CreatePulldownButton(StringPool.GetString28(),
 
                 RibbonThemedPanel.NewPushButtonData<TagCircuitCommand, AvailableOnProject>(),
                 RibbonThemedPanel.NewPushButtonData<SelectCircuitCommand, AvailableOnProject>(),
@@ -57,14 +56,12 @@ namespace zalrator.ElectricalUtils.Revit
                 RibbonThemedPanel.NewPushButtonData<CommandSwitch, AvailableOnProject>()
             );
 
-            PulldownButton.SetLargeImage(StringPool.GetString29());
-            PulldownButton.SetListImageSize(Autodesk.Windows.RibbonImageSize.Standard);
+            pulldownButton.SetLargeImage(StringPool.GetString29());
+            pulldownButton.SetListImageSize(Autodesk.Windows.RibbonImageSize.Standard);
 
             // Applies UpdateRibbonSettings to the buttons already on the panel, so it has to run
             // after they are created.
             UpdateRibbonPanelDescription(RibbonThemedPanel);
-
-            var items = PulldownButton.GetItems().ToArray();
 
             // Appending a suffix gives the second panel a name distinct from the main panel on the
             // same tab. Resetting Title to panelName right after means both panels show the same

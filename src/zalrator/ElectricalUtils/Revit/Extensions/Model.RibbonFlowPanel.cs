@@ -24,9 +24,9 @@ namespace zalrator.ElectricalUtils.Revit.Extensions
             foreach (var item in ribbonItems)
             {
                 // The clone is taken before the original item is removed from the panel.
-                var r = GetItem(item.GetRibbonItem());
+                var copy = GetItem(item.GetRibbonItem());
                 ribbonPanel.Remove(item);
-                ribbonFlowPanel.Items.Add(r);
+                ribbonFlowPanel.Items.Add(copy);
             }
 
             ribbonPanel.GetRibbonPanel().Source.Items.Add(ribbonFlowPanel);
