@@ -270,8 +270,7 @@ namespace zalrator.ElectricalUtils
         {
             try
             {
-                var text = System.IO.File.ReadAllText(path);
-                return text;
+                return System.IO.File.ReadAllText(path);
             }
             catch { }
             return null;
@@ -402,8 +401,7 @@ namespace zalrator.ElectricalUtils
         }
         private bool CheckStartup(Type type)
         {
-            var isStartup = !type.GetCustomAttributes().Any(attribute => attribute.GetType().Equals(typeof(System.ObsoleteAttribute)));
-            return isStartup;
+            return !type.GetCustomAttributes().Any(attribute => attribute.GetType().Equals(typeof(System.ObsoleteAttribute)));
         }
         private bool CheckAddinManager(UIControlledApplication controlled)
         {
